@@ -1,0 +1,8 @@
+namespace OnlineCasinoModel
+{
+    public class LogModel
+    {
+        public int MemberId { get; set; }
+        public string Message { get; set; }
+    }
+}

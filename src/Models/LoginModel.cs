@@ -1,0 +1,8 @@
+namespace OnlineCasinoModel
+{
+    public class LoginModel
+    {
+        public string Email { get; set; }
+        public string Password { get; set; }
+    }
+}
