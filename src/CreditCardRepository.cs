@@ -106,7 +106,7 @@ namespace OnlineCasinoData
             {
                 using(SqlConnection conn = new SqlConnection(connectionString))
                 {
-                    using(SqlCommand cmd = new SqlCommand("GetCreditCards", conn))
+                    using(SqlCommand cmd = new SqlCommand("CreateCreditCard", conn))
                     {
                         cmd.CommandType = CommandType.StoredProcedure;
                         cmd.Parameters.AddWithValue("@MemberId", creditCardModel.MemberId);

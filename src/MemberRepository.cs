@@ -87,17 +87,51 @@ namespace OnlineCasinoData
 
         public bool AddMember(MemberModel memberModel)
         {
-            return true;
+            return ExecuteNonQuery("AddMember", parameters => AddDetails(parameters, memberModel)) > 0;
         }
 
         public void UpdateMember(MemberModel memberModel)
         {
-
+            ExecuteNonQuery("UpdateMember", parameters =>
+            {
+                parameters.AddWithValue("@MemberId", memberModel.MemberId);
+                AddDetails(parameters, memberModel);
+            });
         }
 
         public bool InactiveMember(MemberModel memberModel)
         { 
-            return true;
+            return ExecuteNonQuery("InactiveMember", parameters => parameters.AddWithValue("@MemberId", memberModel.MemberId)) > 0;
+        }
+
+        private static void AddDetails(SqlParameterCollection parameters, MemberModel memberModel)
+        {
+            parameters.AddWithValue("@Name", memberModel.Name);
+            parameters.AddWithValue("@Surname", memberModel.Surname);
+            parameters.AddWithValue("@Email", memberModel.Email);
+            parameters.AddWithValue("@Password", memberModel.Password);
+        }
+
+        private int ExecuteNonQuery(string procedureName, Action<SqlParameterCollection> addParameters)
+        {
+            try
+            {
+                using(SqlConnection conn = new SqlConnection(connectionString))
+                {
+                    using(SqlCommand cmd = new SqlCommand(procedureName, conn))
+                    {
+                        cmd.CommandType = CommandType.StoredProcedure;
+                        addParameters(cmd.Parameters);
+
+                        conn.Open();
+                        return cmd.ExecuteNonQuery();
+                    }
+                }
+            }
+            catch(Exception)
+            {
+                throw;
+            }
         }
     }
 }
