@@ -59,14 +59,12 @@ UPDATE Member SET IsActive = 0 WHERE MemberId = @MemberId
 GO
 CREATE PROCEDURE GetCreditCards @MemberId INT
 AS
-SELECT MemberId, CardType, CardNumber, ExpirationMonth, ExpirationYear, DateCreated, ModifiedDate, TotalAmount
-FROM CreditCard WHERE MemberId = @MemberId
+SELECT * FROM CreditCard WHERE MemberId = @MemberId
 GO
 CREATE PROCEDURE CreateCreditCard @MemberId INT, @CardType NVARCHAR(20), @CardNumber NVARCHAR(20), @ExpirationMonth TINYINT,
     @ExpirationYear SMALLINT, @DateCreated DATETIME, @ModifiedDate DATETIME, @TotalAmount DECIMAL(18,2)
 AS
-INSERT INTO CreditCard (MemberId, CardType, CardNumber, ExpirationMonth, ExpirationYear, DateCreated, ModifiedDate, TotalAmount)
-VALUES (@MemberId, @CardType, @CardNumber, @ExpirationMonth, @ExpirationYear, @DateCreated, @ModifiedDate, @TotalAmount)
+INSERT INTO CreditCard VALUES (@MemberId, @CardType, @CardNumber, @ExpirationMonth, @ExpirationYear, @DateCreated, @ModifiedDate, @TotalAmount)
 GO
 CREATE PROCEDURE UpdateTotalAmount @MemberId INT, @TotalAmount DECIMAL(18,2)
 AS

@@ -15,12 +15,12 @@ namespace SqlServer
 
         private static readonly Dictionary<string, string> procedures = new();
 
-        // TYPE_INFO of a result column by the start of the type that the script declares for it
+        // TYPE_INFO of a column by the start of its declared type
         private static readonly (string Declared, byte[] Info)[] columnTypes =
         {
-            ("TINYINT", new byte[] { 0x26, 1 }), ("SMALLINT", new byte[] { 0x26, 2 }), ("INT", new byte[] { 0x26, 4 }),
-            ("DEC", new byte[] { 0x6E, 8 }), ("DATE", new byte[] { 0x6F, 8 }),
-            ("", new byte[] { 0xE7, 0x40, 0x1F, 9, 4, 0xD0, 0, 0x34 })
+            ("TINYINT", [0x26, 1]), ("SMALLINT", [0x26, 2]), ("INT", [0x26, 4]),
+            ("DEC", [0x6E, 8]), ("DATE", [0x6F, 8]),
+            ("", [0xE7, 0x40, 0x1F, 9, 4, 0xD0, 0, 0x34])
         };
 
         public static void Main(string[] args)
@@ -42,7 +42,7 @@ namespace SqlServer
                 {
                     procedures[procedure.Groups[1].Value] = procedure.Groups[2].Value;
                 }
-                else if(batch.Trim().Length > 0)
+                else
                 {
                     new SqliteCommand(batch.Replace("INT IDENTITY(1,1)", "INTEGER"), Database).ExecuteNonQuery();
                 }
@@ -91,7 +91,10 @@ namespace SqlServer
                     else
                     {
                         request.Position = 0;
-                        Execute(new BinaryReader(request), reply);
+                        lock(Database)
+                        {
+                            Execute(new BinaryReader(request), reply);
+                        }
                     }
                     for(int offset = 0; offset < data.Length; offset += 4088)
                     {
@@ -114,41 +117,17 @@ namespace SqlServer
                 request.BaseStream.Position = request.ReadInt32();
                 string name = Encoding.Unicode.GetString(request.ReadBytes(request.ReadUInt16() * 2));
                 request.ReadUInt16();
-                lock(Database)
+                using(SqliteCommand cmd = new SqliteCommand(procedures[name], Database))
                 {
-                    using(SqliteCommand cmd = new SqliteCommand(procedures[name], Database))
+                    while(request.BaseStream.Position < request.BaseStream.Length)
                     {
-                        while(request.BaseStream.Position < request.BaseStream.Length)
-                        {
-                            string parameter = Encoding.Unicode.GetString(request.ReadBytes(request.ReadByte() * 2));
-                            request.ReadByte();
-                            cmd.Parameters.AddWithValue(parameter, ReadValue(request));
-                        }
-                        using(SqliteDataReader reader = cmd.ExecuteReader())
-                        {
-                            byte[][] types = new byte[reader.FieldCount][];
-                            if(types.Length > 0)
-                            {
-                                reply.Write(new byte[] { 0x81, (byte)types.Length, 0 });
-                            }
-                            for(int i = 0; i < types.Length; i++)
-                            {
-                                types[i] = columnTypes.First(t => reader.GetDataTypeName(i).ToUpperInvariant().StartsWith(t.Declared)).Info;
-                                reply.Write(new byte[] { 0, 0, 0, 0, 1, 0 });
-                                reply.Write(types[i]);
-                                reply.Write((byte)reader.GetName(i).Length);
-                                reply.Write(Encoding.Unicode.GetBytes(reader.GetName(i)));
-                            }
-                            while(reader.Read())
-                            {
-                                reply.Write((byte)0xD1);
-                                for(int i = 0; i < types.Length; i++)
-                                {
-                                    WriteValue(reply, types[i], reader, i);
-                                }
-                            }
-                            WriteDone(reply, 0xFE, (ushort)(reader.RecordsAffected < 0 ? 0 : 0x10), Math.Max(reader.RecordsAffected, 0));
-                        }
+                        string parameter = Encoding.Unicode.GetString(request.ReadBytes(request.ReadByte() * 2));
+                        request.ReadByte();
+                        cmd.Parameters.AddWithValue(parameter, ReadValue(request));
+                    }
+                    using(SqliteDataReader reader = cmd.ExecuteReader())
+                    {
+                        WriteResult(reader, reply);
                     }
                 }
             }
@@ -165,6 +144,32 @@ namespace SqlServer
             }
         }
 
+        private static void WriteResult(SqliteDataReader reader, BinaryWriter reply)
+        {
+            byte[][] types = new byte[reader.FieldCount][];
+            if(types.Length > 0)
+            {
+                reply.Write(new byte[] { 0x81, (byte)types.Length, 0 });
+            }
+            for(int i = 0; i < types.Length; i++)
+            {
+                types[i] = columnTypes.First(t => reader.GetDataTypeName(i).ToUpperInvariant().StartsWith(t.Declared)).Info;
+                reply.Write(new byte[] { 0, 0, 0, 0, 1, 0 });
+                reply.Write(types[i]);
+                reply.Write((byte)reader.GetName(i).Length);
+                reply.Write(Encoding.Unicode.GetBytes(reader.GetName(i)));
+            }
+            while(reader.Read())
+            {
+                reply.Write((byte)0xD1);
+                for(int i = 0; i < types.Length; i++)
+                {
+                    WriteValue(reply, types[i], reader, i);
+                }
+            }
+            WriteDone(reply, 0xFE, (ushort)(reader.RecordsAffected < 0 ? 0 : 0x10), Math.Max(reader.RecordsAffected, 0));
+        }
+
         private static object ReadValue(BinaryReader request)
         {
             byte type = request.ReadByte();
@@ -173,11 +178,11 @@ namespace SqlServer
                 request.ReadBytes(7);
                 return Encoding.Unicode.GetString(request.ReadBytes(request.ReadUInt16()));
             }
-            byte scale = request.ReadBytes(type is 0x6A or 0x6C ? 3 : 1).Last();
+            byte scale = request.ReadBytes(type == 0x6C ? 3 : 1).Last();
             int size = request.ReadByte();
             return type switch
             {
-                0x6A or 0x6C => (request.ReadByte() == 1 ? 1 : -1) * (decimal)new BigInteger(request.ReadBytes(size - 1), true) / (decimal)Math.Pow(10, scale),
+                0x6C => (request.ReadByte() == 1 ? 1 : -1) * (decimal)new BigInteger(request.ReadBytes(size - 1), true) / (decimal)Math.Pow(10, scale),
                 0x6F => new DateTime(1900, 1, 1).AddDays(request.ReadInt32()).AddTicks(request.ReadUInt32() * 100000L / 3),
                 _ => size == 1 ? request.ReadByte() : size == 2 ? request.ReadInt16() : size == 4 ? request.ReadInt32() : request.ReadInt64()
             };
