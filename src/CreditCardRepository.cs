@@ -38,7 +38,7 @@ namespace OnlineCasinoData
                             creditCardModel.MemberId = (int)reader["MemberId"];
                             creditCardModel.CardType = (string)reader["CardType"];
                             creditCardModel.CardNumber = (string)reader["CardNumber"];
-                            creditCardModel.ExpirationMonth = (int)(byte)reader["ExpirationMonth"];
+                            creditCardModel.ExpirationMonth = (byte)reader["ExpirationMonth"];
                             creditCardModel.ExpirationYear = Convert.ToInt16(reader["ExpirationYear"]);
                             creditCardModel.DateCreated = (DateTime)reader["DateCreated"];
                             creditCardModel.ModifiedDate = (DateTime)reader["ModifiedDate"];
@@ -82,7 +82,7 @@ namespace OnlineCasinoData
                             credit.MemberId = (int)reader["MemberId"];
                             credit.CardType = (string)reader["CardType"];
                             credit.CardNumber = (string)reader["CardNumber"];
-                            credit.ExpirationMonth = (int)(byte)reader["ExpirationMonth"];
+                            credit.ExpirationMonth = (byte)reader["ExpirationMonth"];
                             credit.ExpirationYear = Convert.ToInt16(reader["ExpirationYear"]);
                             credit.DateCreated = (DateTime)reader["DateCreated"];
                             credit.ModifiedDate = (DateTime)reader["ModifiedDate"];
